@@ -1,0 +1,168 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+public class FileHandler : MonoBehaviour
+{
+	public static FileHandler instance;
+	private bool init;
+	private File files;
+	private List<string> texturePaths = new List<string>();
+	private List<File> directories = new List<File>();
+	private List<File> allLevelFiles = new List<File>();
+	public File loadedFile;
+	public Texture2D loadedTexture;
+	private File previousFile;
+	private void Start()
+	{
+		instance = this;
+		BetterStreamingAssets.Initialize();
+		files = new File(null, "", "", isFolder: true);
+		string[] files2 = BetterStreamingAssets.GetFiles("/", "*.png", SearchOption.AllDirectories);
+		// Ordinal sort fixes level order, so numeric name prefixes control sequence.
+		System.Array.Sort(files2, (string x, string y) => string.Compare(x, y));
+		Debug.Log("Found files: " + files2.Length);
+		for (int i = 0; i < files2.Length; i++)
+		{
+			string[] array = files2[i].Split('/');
+			File parent = files;
+			// Every path segment except the last becomes a folder node under the root.
+			for (int j = 0; j < array.Length - 1; j++)
+			{
+				parent = GetDirectory(parent, array[j]);
+			}
+			File file = new File(parent, files2[i], array[array.Length - 1], isFolder: false);
+			parent.children.Add(file);
+			// Links all levels into one chain across folders in sorted order.
+			if (previousFile != null)
+			{
+				file.previousFile = previousFile;
+				previousFile.nextFile = file;
+			}
+			previousFile = file;
+			allLevelFiles.Add(file);
+		}
+		init = true;
+		Debug.Log("File initialized");
+	}
+	private File GetDirectory(File parent, string path)
+	{
+		// Folders are matched by segment name alone, so equal names under different parents share
+		// one node.
+		foreach (File directory in directories)
+		{
+			if (path.Equals(directory.path))
+			{
+				return directory;
+			}
+		}
+		Debug.Log("New directory: " + path);
+		File file = new File(parent, path, path, isFolder: true);
+		directories.Add(file);
+		parent.children.Add(file);
+		return file;
+	}
+	private void ReadFolder(File parent)
+	{
+		try
+		{
+			string[] files = Directory.GetFiles(parent.path);
+			Debug.Log("Read folder " + parent.path + " –– file count: " + files.Length);
+			if (files.Length != 0)
+			{
+				for (int i = 0; i < files.Length; i++)
+				{
+					if (Path.GetExtension(files[i]) == ".png")
+					{
+						File file = new File(parent, files[i], Path.GetFileName(files[i]), isFolder: false);
+						parent.children.Add(file);
+						allLevelFiles.Add(file);
+						if (previousFile != null)
+						{
+							previousFile.nextFile = file;
+						}
+						previousFile = file;
+					}
+				}
+			}
+			string[] directories = Directory.GetDirectories(parent.path);
+			if (directories.Length == 0)
+			{
+				return;
+			}
+			for (int j = 0; j < directories.Length; j++)
+			{
+				File file2 = new File(parent, directories[j], Path.GetFileName(directories[j]), isFolder: true);
+				parent.children.Add(file2);
+				ReadFolder(file2);
+			}
+		}
+		catch (IOException)
+		{
+			Debug.LogError("Error reading folder: " + parent);
+		}
+	}
+	public File GetFiles()
+	{
+		// Lets callers read the tree before Start has run; Start also runs once normally,
+		// rebuilding it.
+		if (!init)
+		{
+			Start();
+		}
+		return files;
+	}
+	public List<File> GetCurrentlyLoadedWithFolders()
+	{
+		List<File> list = new List<File>();
+		list.Add(loadedFile);
+		GetParents(list);
+		return list;
+	}
+	private List<File> GetParents(List<File> f)
+	{
+		// Walks up to the root, giving the file first and the root last.
+		if (f[f.Count - 1].parent == null)
+		{
+			return f;
+		}
+		f.Add(f[f.Count - 1].parent);
+		GetParents(f);
+		return f;
+	}
+	public File GetRandomFile()
+	{
+		// Clamped to the last level once the index passes the level count; an empty list throws
+		// here.
+		int num = Mathf.Min(Game.LevelIndex, allLevelFiles.Count - 1);
+		return allLevelFiles[num];
+	}
+	public File GetFirstFile()
+	{
+		return allLevelFiles[0];
+	}
+	public File NameToFile(string name)
+	{
+		foreach (File allLevelFile in allLevelFiles)
+		{
+			if (allLevelFile.name.Equals(name))
+			{
+				return allLevelFile;
+			}
+		}
+		Debug.LogError("File not found.");
+		// Unknown names fall back to the first level rather than returning null.
+		return allLevelFiles[0];
+	}
+	public IEnumerator LoadImage(File file)
+	{
+		byte[] array = BetterStreamingAssets.ReadAllBytes(file.path);
+		loadedFile = file;
+		// The initial size is replaced by the image's own size once LoadImage succeeds.
+		loadedTexture = new Texture2D(730, 1200);
+		loadedTexture.LoadImage(array);
+		// Yields one frame before finishing so callers can wait on the load.
+		yield return 0;
+		Debug.Log("Texture loaded: " + file.path);
+	}
+}

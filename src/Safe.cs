@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Safe : MonoBehaviour
+{
+	void Start()
+	{
+	}
+
+	void Update()
+	{
+	}
+}
