@@ -48,13 +48,13 @@ public class Menu : MonoBehaviour
         ToggleMenuHandler();
     }
     /// <summary>
-    /// Acts only in the pause menu, options, idle or dialog states. The target screen is read
+    /// Acts only in the pause menu, options, playing or dialog states. The target screen is read
     /// before ToggleMenuCallback changes the state: screen 0 when leaving the pause menu, screen 1
     /// otherwise.
     /// </summary>
     public void ToggleMenuHandler()
     {
-        if(Game.State != Game.GameState.PAUSE_MENU &&  Game.State != Game.GameState.OPTIONS && Game.State != Game.GameState.IDLE && Game.State != Game.GameState.DIALOG)
+        if(Game.State != Game.GameState.PAUSE_MENU &&  Game.State != Game.GameState.OPTIONS && Game.State != Game.GameState.PLAYING && Game.State != Game.GameState.DIALOG)
         {
             return;
         }
@@ -142,7 +142,7 @@ public class Menu : MonoBehaviour
     public void ShowUndoDialog()
     {
         SoundManager.instance.PlayTap();
-        if (Game.State == Game.GameState.IDLE)
+        if (Game.State == Game.GameState.PLAYING)
         {
             Dialog.instance.ShowDialog(Dialog.TYPE.UNDO);
         }

@@ -44,8 +44,8 @@ public class PaintParticles : MonoBehaviour
 	}
 	private void OnSwitchTool(Tools.ToolType newToolType)
 	{
-		// Particles run only while the clear tool is selected.
-		if (newToolType == Tools.ToolType.CLEAR)
+		// Particles run only while the pen is selected.
+		if (newToolType == Tools.ToolType.PEN)
 		{
 			particleSystem.Play();
 		}

@@ -232,6 +232,7 @@ public class Player : MonoBehaviour
             // Both pinball speed boosts and pinball sounds follow the file's pinballSFX flag.
             pinball = FileHandler.instance.loadedFile.pinballSFX;
             pinballSFX = FileHandler.instance.loadedFile.pinballSFX;
+            levelFriction = FileHandler.instance.loadedFile.lowFriction ? LOW_FRICTION : DEFAULT_FRICTION;
         }
     }
 

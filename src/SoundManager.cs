@@ -41,7 +41,7 @@ public class SoundManager : Sound {
 	
 	void OnRelease(Vector3 v) {
 		
-		if(Tools.toolType == Tools.ToolType.PAINTBRUSH)
+		if(Tools.toolType == Tools.ToolType.PEN)
             PlaySFXId(1, 0.3f, false);
 	}
 	

@@ -47,7 +47,8 @@ public class UIButton : MonoBehaviour
 				break;
 
 			case ToggleType.PURCHASE:
-				Dialog.instance.ShowDialog(Dialog.TYPE.PURCHASE);
+				// Where restoreText is shown, the dialog offers the restore as well.
+				Dialog.instance.ShowDialog(Application.platform == RuntimePlatform.Android ? Dialog.TYPE.PURCHASE : Dialog.TYPE.PURCHASE_RESTORE);
 				break;
 
 			case ToggleType.MORE_GAMES:

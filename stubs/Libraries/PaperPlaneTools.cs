@@ -1,0 +1,26 @@
+// Stand-in for the PaperPlaneTools rate box: Show prints the box with the captions that were set
+// on the RateBoxPrefabScript that was last initialized.
+using UnityEngine;
+
+namespace PaperPlaneTools
+{
+    public class RateBox
+    {
+        public static RateBox Instance { get; } = new RateBox();
+
+        internal RateBoxPrefabScript box;
+
+        public void Show()
+        {
+            if (box == null) return;
+            Debug.Log("Rate box: " + box.title + " | " + box.message + " | [" + box.rateButton + "] [" + box.postponeButton + "] [" + box.rejectButton + "]");
+        }
+    }
+
+    public class RateBoxPrefabScript : MonoBehaviour
+    {
+        public string title, message, rateButton, postponeButton, rejectButton;
+
+        public void Init() { RateBox.Instance.box = this; }
+    }
+}

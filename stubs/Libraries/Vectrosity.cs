@@ -1,0 +1,33 @@
+// Stand-in for the Vectrosity line-drawing library: a line keeps its points, width and material;
+// drawing itself is not done.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vectrosity
+{
+    public enum LineType { Continuous, Discrete, Points }
+
+    public class VectorLine
+    {
+        public List<Vector3> points3;
+        public float textureScale;
+        public Material material;
+        public string name;
+        public LineType lineType;
+        public Texture texture;
+        float width;
+
+        public VectorLine(string name, List<Vector3> points, Texture texture, float width, LineType lineType)
+        {
+            this.name = name;
+            points3 = points;
+            this.texture = texture;
+            this.width = width;
+            this.lineType = lineType;
+        }
+
+        public void SetWidth(float lineWidth) { width = lineWidth; }
+
+        public void Draw3D() { }
+    }
+}
