@@ -32,6 +32,12 @@ namespace UnityEngine
         // Object.Instantiate copies it into the scene.
         public static void MakePrefab(GameObject prefab) { MoveToScene(prefab, null); }
 
+        // The root objects of the loaded scenes, in the order they were made.
+        public static GameObject[] Roots()
+        {
+            return objects.FindAll(go => go.scene != null && !go.destroyed && go.transform.parent == null).ToArray();
+        }
+
         public static void SetPointer(Vector2 screenPosition, bool pressed) { Input.Set(screenPosition, pressed); }
 
         public static void Run(float seconds)
