@@ -1,5 +1,6 @@
 // Stand-in for the PaperPlaneTools rate box: Show prints the box with the captions that were set
-// on the RateBoxPrefabScript that was last initialized.
+// on the RateBoxPrefabScript that was last initialized; asked before that, it shows once the box is
+// initialized.
 using UnityEngine;
 
 namespace PaperPlaneTools
@@ -9,10 +10,12 @@ namespace PaperPlaneTools
         public static RateBox Instance { get; } = new RateBox();
 
         internal RateBoxPrefabScript box;
+        internal bool pending;
 
         public void Show()
         {
-            if (box == null) return;
+            pending = box == null;
+            if (pending) return;
             Debug.Log("Rate box: " + box.title + " | " + box.message + " | [" + box.rateButton + "] [" + box.postponeButton + "] [" + box.rejectButton + "]");
         }
     }
@@ -21,6 +24,10 @@ namespace PaperPlaneTools
     {
         public string title, message, rateButton, postponeButton, rejectButton;
 
-        public void Init() { RateBox.Instance.box = this; }
+        public void Init()
+        {
+            RateBox.Instance.box = this;
+            if (RateBox.Instance.pending) RateBox.Instance.Show();
+        }
     }
 }
