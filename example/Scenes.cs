@@ -24,24 +24,13 @@ public static class Scenes
         Image background = AddImage("Splash Background", canvas, "splash background");
         Image studioLogo = AddImage("Studio Logo", canvas, "studio logo");
         Image festivalLogo = AddImage("Festival Logo", canvas, "festival logo");
-        if (quickSplash)
-        {
-            LoaderTest loader = loaderCamera.AddComponent<LoaderTest>();
-            loader.talnotiaMaterial = NewMaterial("Studio Logo");
-            loader.fumettoMaterial = NewMaterial("Festival Logo");
-            loader.backgroundImage = background;
-            loader.talnotiaImage = studioLogo;
-            loader.fumettoImage = festivalLogo;
-        }
-        else
-        {
-            Loader loader = loaderCamera.AddComponent<Loader>();
-            loader.talnotiaMaterial = NewMaterial("Studio Logo");
-            loader.fumettoMaterial = NewMaterial("Festival Logo");
-            loader.backgroundImage = background;
-            loader.talnotiaImage = studioLogo;
-            loader.fumettoImage = festivalLogo;
-        }
+        // Both splashes have the same fields.
+        dynamic loader = loaderCamera.AddComponent(quickSplash ? typeof(LoaderTest) : typeof(Loader));
+        loader.talnotiaMaterial = NewMaterial("Studio Logo");
+        loader.fumettoMaterial = NewMaterial("Festival Logo");
+        loader.backgroundImage = background;
+        loader.talnotiaImage = studioLogo;
+        loader.fumettoImage = festivalLogo;
     }
 
     // ---- Main: the level, the ball, the cameras, sound, services and the UI ----

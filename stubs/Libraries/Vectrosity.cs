@@ -12,18 +12,12 @@ namespace Vectrosity
         public List<Vector3> points3;
         public float textureScale;
         public Material material;
-        public string name;
-        public LineType lineType;
-        public Texture texture;
         float width;
 
         public VectorLine(string name, List<Vector3> points, Texture texture, float width, LineType lineType)
         {
-            this.name = name;
             points3 = points;
-            this.texture = texture;
             this.width = width;
-            this.lineType = lineType;
         }
 
         public void SetWidth(float lineWidth) { width = lineWidth; }

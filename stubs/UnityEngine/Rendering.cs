@@ -82,13 +82,12 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = 100 };
+            return new Sprite { rect = rect, pixelsPerUnit = 100 };
         }
     }
 
@@ -107,13 +106,7 @@ namespace UnityEngine
         readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
         readonly Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
 
-        public Shader shader { get; private set; }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-            name = shader.name;
-        }
+        public Material(Shader shader) { name = shader.name; }
 
         public void SetFloat(string property, float value) { floats[property] = value; }
         public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0; }
@@ -139,17 +132,16 @@ namespace UnityEngine
     public sealed class TrailRenderer : Renderer { }
     public sealed class ParticleSystemRenderer : Renderer { }
 
+    // Particles are not drawn, so none are made.
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public int particleCount { get; private set; }
         internal MinMaxCurve startSpeed;
 
         public MainModule main { get { return new MainModule(this); } }
 
-        public void Play() { isPlaying = true; }
-        public void Clear() { particleCount = 0; }
-        public void Emit(int count) { particleCount += count; }
+        public void Play() { }
+        public void Clear() { }
+        public void Emit(int count) { }
 
         public struct MainModule
         {
@@ -188,7 +180,6 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
         public CameraClearFlags clearFlags = CameraClearFlags.SolidColor;
         public Color backgroundColor = Color.black;
