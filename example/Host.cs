@@ -4,7 +4,8 @@
 //   move X Y     slide the finger there over 0.1 s
 //   up           lift the finger (one frame)
 //   press NAME   tap the visible, interactable button whose name or label is NAME (one frame)
-//   look         the screen in words: texts, buttons, images, the ball and the targets left
+//   look         the screen in words: texts, buttons, images, the drawing, the ball and the
+//                targets left
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -124,6 +125,8 @@ public sealed class Host
         }
         Camera camera = Camera.main;
         Player player = UnityEngine.Object.FindObjectOfType<Player>();
+        if (FileHandler.instance != null && FileHandler.instance.loadedFile != null && Level.instance != null)
+            lines.Add("drawing: " + FileHandler.instance.loadedFile.name);
         if (camera != null && player != null)
         {
             lines.Add("ball: " + ScreenPosition(camera, player.transform.position));

@@ -164,6 +164,7 @@ public static class Scenes
         tools.eraser = NewSprite("eraser");
         tools.eraserDesaturated = NewSprite("eraser desaturated");
         menu.undoButtonObject = AddButton("Undo", play, menu.ShowUndoDialog, -1, "undo").gameObject;
+        AddButton("Restore Drawing", play, menu.UndoHandler, -1, "restore");
         AddButton("Menu", play, menu.ToggleMenuHandler, -1, "menu");
         GameObject energyDisplay = UINode("Energy Display", play);
         menu.energyObject = energyDisplay;

@@ -149,7 +149,7 @@ public class PlayTests
             Assert.Equal(12, Energy.instance.energy);
 
             EraseWall(s);
-            Object.FindObjectOfType<Menu>().UndoHandler();
+            s.Do("press Restore Drawing");
             Assert.InRange(WallAbove(start), 225, 240);
         }
     }

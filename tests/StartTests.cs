@@ -16,8 +16,9 @@ public class StartTests
         {
             s.Begin(quickSplash: false, seconds: 8);
             Assert.Null(UnityEngine.Object.FindObjectOfType<Loader>());
-            Assert.Equal("One", Game.instance.file.name);
-            Assert.Single(s.Look().Targets);
+            Look look = s.Look();
+            Assert.Contains("drawing: One", look.lines);
+            Assert.Single(look.Targets);
 
             Settings.SetLastLevelPath("Two");
             s.Begin(quickSplash: true, seconds: 4);
