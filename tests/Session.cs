@@ -85,6 +85,7 @@ public sealed class Session : IDisposable
         Environment.SetEnvironmentVariable("STREAMING_ASSETS_PATH", Path.Combine(folder, "levels"));
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", Path.Combine(folder, "prefs"));
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
+        Environment.SetEnvironmentVariable("LANG", "en_US.UTF-8");
         UnityEngine.Purchasing.UnityPurchasing.PayForTests(false);
         Game.LevelIndex = 0;
         Console.SetOut(log);

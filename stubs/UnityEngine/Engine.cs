@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        internal sealed class Scene { internal string name; }
+        internal sealed class Scene { }
 
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -22,7 +22,7 @@ namespace UnityEngine
         static readonly Dictionary<KeyValuePair<Type, string>, MethodInfo> messages = new Dictionary<KeyValuePair<Type, string>, MethodInfo>();
         static Scene activeScene, buildingScene;
         static bool cloning;
-        internal static int frame;
+        static int frame;
 
         // ---- the host's calls ----
 
@@ -95,7 +95,7 @@ namespace UnityEngine
                     if (go.scene != null && go.transform.parent == null && !go.destroyed) DestroyNow(go);
                 activeScene = null;
             }
-            Scene scene = new Scene { name = name };
+            Scene scene = new Scene();
             if (activeScene == null) activeScene = scene;
             buildingScene = scene;
             try { build(); }
