@@ -71,13 +71,14 @@ public class WorldTests
         }
     }
 
-    static float SpeedAfterOneSecond(string level)
+    // The ball's speed one second after a shot, and what that second printed.
+    static float SpeedAfterOneSecond(string level, out string output)
     {
         using (Session s = new Session(("D/A/01 " + level + ".png", Drawing.Simple())))
         {
             s.Begin();
             s.Aim(s.Look().Ball + new Vector2(300, 20));
-            s.Do("wait 1");
+            output = s.Do("wait 1");
             return Ball.speed;
         }
     }
@@ -87,15 +88,11 @@ public class WorldTests
     [Fact]
     public void LowFrictionAndPinballKeepTheBallGoing()
     {
-        Assert.InRange(SpeedAfterOneSecond("Plain"), 0.3f, 5);
-        Assert.InRange(SpeedAfterOneSecond("Slide LOWFR"), 10, 17);
-        Assert.InRange(SpeedAfterOneSecond("Bumper PINB"), 5, 15);
-        using (Session s = new Session(("D/A/01 Bumper PINB.png", Drawing.Simple())))
-        {
-            s.Begin();
-            s.Aim(s.Look().Ball + new Vector2(300, 20));
-            Assert.Contains("Sound: pinball on SFX", s.Do("wait 1"));
-        }
+        string output;
+        Assert.InRange(SpeedAfterOneSecond("Plain", out output), 0.3f, 5);
+        Assert.InRange(SpeedAfterOneSecond("Slide LOWFR", out output), 10, 17);
+        Assert.InRange(SpeedAfterOneSecond("Bumper PINB", out output), 5, 15);
+        Assert.Contains("Sound: pinball on SFX", output);
     }
 
     // Job 19: the camera fits and follows the level, the HUD sits over the ball, the eraser hint
