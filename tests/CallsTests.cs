@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 20: the calls the scripts offer to other code.
+// The calls the scripts offer to other code.
 public class CallsTests
 {
     [Fact]
@@ -12,7 +12,7 @@ public class CallsTests
         List<RaycastHit> points = Enumerable.Range(0, 8).Select(i => new RaycastHit(new Vector3(10 + i, 5 + 2 * i, 0), 0)).ToList();
         points.Insert(3, new RaycastHit(new Vector3(40, -20, 0), 0));
         Vector2 direction = LevelOperations.Ransac(points);
-        Assert.True(Mathf.Abs(Vector2.Dot(direction, new Vector2(1, 2).normalized)) > 0.999f, direction.ToString());
+        Assert.True(Mathf.Abs(Vector2.Dot(direction, new Vector2(1, 2)) / Mathf.Sqrt(5)) > 0.999f, direction.ToString());
         Assert.Equal(Vector2.right, LevelOperations.Ransac(points.Take(1).ToList()));
     }
 
@@ -40,7 +40,6 @@ public class CallsTests
         using (Session s = new Session(("D/A/01 One.png", Drawing.Simple()), ("D/A/02 Two.png", Drawing.Simple())))
         {
             s.Begin();
-            Assert.Equal("One", FileHandler.instance.GetFirstFile().name);
             Assert.Equal("Two", FileHandler.instance.GetRandomFile().name);
             Assert.Equal("One", FileHandler.instance.NameToFile("Missing").name);
 

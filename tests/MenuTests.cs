@@ -17,7 +17,7 @@ public class MenuTests
         return Object.FindObjectOfType<FileExplorer>().fileLines.Single(l => l.gameObject.activeSelf && l.lineText.text == text);
     }
 
-    // Job 9: the menu lists the folder with crowns, locks and the current line; folders open and
+    // The menu lists the folder with crowns, locks and the current line; folders open and
     // close, a level opens, and locked levels and the locked hidden folder say so.
     [Fact]
     public void MenuBrowsesFoldersAndLevels()
@@ -45,7 +45,7 @@ public class MenuTests
         }
     }
 
-    // Job 10: winning the level that leads to the hidden folder unlocks it, and the next load
+    // Winning the level that leads to the hidden folder unlocks it, and the next load
     // shows the unlock dialog.
     [Fact]
     public void PathToHiddenFolderUnlocksIt()
@@ -61,7 +61,7 @@ public class MenuTests
         }
     }
 
-    // Job 11: the sound and share-data toggles store their choice, and sound off silences.
+    // The sound and share-data toggles store their choice, and sound off silences.
     [Fact]
     public void OptionsToggleSoundAndSharing()
     {

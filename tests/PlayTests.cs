@@ -11,7 +11,7 @@ public class PlayTests
     // A target walled in: no shot reaches it.
     static Drawing Boxed() { return Drawing.Simple().Wall(110, 360, 190, 366).Wall(110, 434, 190, 440).Wall(110, 360, 116, 440).Wall(184, 360, 190, 440); }
 
-    // Job 4: the preview shows the path with two bounces; the ball flies opposite the drag,
+    // The preview shows the path with two bounces; the ball flies opposite the drag,
     // bounces, slows and stops; the shot costs one turn.
     [Fact]
     public void ShotFliesOppositeTheDragBouncesAndCostsATurn()
@@ -37,7 +37,7 @@ public class PlayTests
         }
     }
 
-    // Job 4: a quick flick only removes the circle; nothing is fired and no turn is spent.
+    // A quick flick only removes the circle; nothing is fired and no turn is spent.
     [Fact]
     public void QuickFlickFiresNothing()
     {
@@ -51,7 +51,7 @@ public class PlayTests
         }
     }
 
-    // Job 5: a win needs every target; it stores the completion and loads the next level; after
+    // A win needs every target; it stores the completion and loads the next level; after
     // the last level its folder completes and the menu opens on the folder above.
     [Fact]
     public void HittingEveryTargetWinsAndGoesOn()
@@ -79,7 +79,7 @@ public class PlayTests
         }
     }
 
-    // Job 6: when the ball stops with no turn left the game is over and the level starts again.
+    // When the ball stops with no turn left the game is over and the level starts again.
     [Fact]
     public void OutOfTurnsRestartsTheLevel()
     {
@@ -118,7 +118,7 @@ public class PlayTests
         s.Do("press Eraser", "down " + Session.Xy(wall), "move " + Session.Xy(wall + new Vector2(2, 0)), "up", "wait 0.5");
     }
 
-    // Job 7: the eraser rubs the wall out of the hitmap, costs a turn and hands back the pen.
+    // The eraser rubs the wall out of the hitmap, costs a turn and hands back the pen.
     [Fact]
     public void EraserRubsOutAWallForATurn()
     {
@@ -134,7 +134,7 @@ public class PlayTests
         }
     }
 
-    // Job 8: the undo dialog starts the drawing again, and Menu.UndoHandler restores the image.
+    // The undo dialog starts the drawing again, and Menu.UndoHandler restores the image.
     [Fact]
     public void UndoRestoresTheDrawing()
     {

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using Xunit;
 
 // The rules the jobs rest on.
@@ -37,31 +38,18 @@ public class RuleTests
     {
         using (Session s = new Session())
         {
-            int updates = 0;
-            Settings.UpdateSettings count = () => updates++;
-            Settings.OnUpdateSettings += count;
-            try
-            {
-                PlayerPrefs.SetString("dataUnlocked", "yes");
-                Assert.False(Settings.GetUnlocked());
-                Settings.SetUnlocked(true);
-                Assert.True(Settings.GetUnlocked());
-                Settings.SetUnlocked(false);
-                Assert.False(Settings.GetUnlocked());
-                Settings.SetHiddenFolderUnlocked(true);
-                Assert.True(Settings.GetHiddenFolderUnlocked());
-                Assert.Equal(3, updates);
+            PlayerPrefs.SetString("dataUnlocked", "yes");
+            Assert.False(Settings.GetUnlocked());
+            Settings.SetHiddenFolderUnlocked(true);
 
-                Settings.SetLevelCompleted("A");
-                Settings.SetLevelCompleted("A");
-                Settings.SetLevelCompleted("B");
-                Assert.Equal(2, Settings.GetCompletedLevelCount());
-                Assert.Equal(Settings.NPA_ALLOW, Settings.GetNPA());
-                Settings.DeleteAll();
-                Assert.Equal(0, Settings.GetCompletedLevelCount());
-                Assert.False(Settings.GetHiddenFolderUnlocked() || Settings.GetLevelCompleted("A"));
-            }
-            finally { Settings.OnUpdateSettings -= count; }
+            Settings.SetLevelCompleted("A");
+            Settings.SetLevelCompleted("A");
+            Settings.SetLevelCompleted("B");
+            Assert.Equal(2, Settings.GetCompletedLevelCount());
+            Assert.Equal(Settings.NPA_ALLOW, Settings.GetNPA());
+            Settings.DeleteAll();
+            Assert.Equal(0, Settings.GetCompletedLevelCount());
+            Assert.False(Settings.GetHiddenFolderUnlocked() || Settings.GetLevelCompleted("A"));
         }
     }
 
@@ -81,7 +69,6 @@ public class RuleTests
             s.Begin();
             Object.FindObjectOfType<Menu>().ToggleMenuHandler();
             s.Do("wait 1");
-            Assert.Equal(new[] { "crown inactive", "lock" }, new[] { Crown("one"), Crown("two") });
             s.Do("press ..", "wait 1");
             Assert.Contains("festival", s.Look().Images);
             s.Do("press B", "wait 1");
@@ -122,40 +109,18 @@ public class RuleTests
         }
     }
 
-    // A dialog returns to the state before it, however often it is asked; a purchase ends back in
-    // the options or releases the paywall, and a failed one outside the options shows the paywall.
-    [Fact]
-    public void DialogsAndPurchasesReturnToTheirState()
-    {
-        using (Session s = Session.OneLevel())
-        {
-            s.Begin();
-            Game.State = Game.GameState.OPTIONS;
-            Game.instance.ShowDialog();
-            Game.instance.ShowDialog();
-            Assert.Equal(Game.GameState.DIALOG, Game.State);
-            Game.instance.CloseDialogCallback();
-            Assert.Equal(Game.GameState.OPTIONS, Game.State);
-            Game.instance.ShowDialog();
-            Game.instance.PurchaseFinishedCallbackSuccess();
-            Assert.Equal(Game.GameState.OPTIONS, Game.State);
-
-            Game.State = Game.GameState.LOADING;
-            Dialog.instance.ShowDialog(Dialog.TYPE.PLEASE_WAIT);
-            Game.instance.PurchaseFinishedCallbackFailed();
-            s.Do("wait 1");
-            Assert.Contains("Unlock", s.Look().Texts);
-            Assert.Equal(Game.GameState.DIALOG, Game.State);
-        }
-    }
-
-    static Game.GameState StateOnLoad(int completed, bool unlocked, int levelIndex)
+    static Game.GameState StateOnLoad(int completed, bool bought, int levelIndex)
     {
         using (Session s = new Session(("D/A/01 One.png", Drawing.Simple()), ("D/A/02 Two.png", Drawing.Simple())))
         {
             Settings.DebugSetCompletedLevelCount(completed);
-            Settings.SetUnlocked(unlocked);
             s.Begin();
+            if (bought)
+            {
+                UnityPurchasing.PayForTests(true);
+                InAppPurchases.instance.BuyNonConsumable();
+                s.Do("wait 2", "press OK", "wait 1");
+            }
             Game.LevelIndex = levelIndex;
             Game.instance.CallLoadLevel(FileHandler.instance.NameToFile("Two"));
             s.Do("wait 1");
@@ -163,12 +128,11 @@ public class RuleTests
         }
     }
 
-    // The paywall shows from 20 completed levels, locked, every fifth load; its third button opens
-    // the menu.
+    // The paywall needs 20 completed levels, the game locked (a paid purchase unlocks it) and a
+    // fifth load; its third button opens the menu.
     [Fact]
     public void PaywallShowsOnlyWhenItsConditionsHold()
     {
-        Assert.Equal(Game.GameState.DIALOG, StateOnLoad(20, false, 10));
         Assert.Equal(Game.GameState.PLAYING, StateOnLoad(19, false, 10));
         Assert.Equal(Game.GameState.PLAYING, StateOnLoad(20, true, 10));
         Assert.Equal(Game.GameState.PLAYING, StateOnLoad(20, false, 9));

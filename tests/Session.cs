@@ -118,7 +118,7 @@ public sealed class Session : IDisposable
     public void Aim(Vector2 at, bool release = true)
     {
         Vector2 ball = Look().Ball;
-        Vector2 away = (ball - at).normalized;
+        Vector2 away = (ball - at) / (ball - at).magnitude;
         Do("down " + Xy(ball + away * 60), "move " + Xy(ball + away * 160), "wait 1");
         if (release) Do("up");
     }

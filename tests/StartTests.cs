@@ -7,7 +7,7 @@ using Xunit;
 
 public class StartTests
 {
-    // Job 1: the splash ends, "Main" loads and the level named One is played; a later start, with
+    // The splash ends, "Main" loads and the level named One is played; a later start, with
     // the short splash, resumes the level played last.
     [Fact]
     public void StartLoadsOneThenResumesTheLastLevel()
@@ -28,7 +28,7 @@ public class StartTests
         }
     }
 
-    // Job 2: every PNG under the folder, folders and levels in path order, one chain of levels.
+    // Every PNG under the folder, folders and levels in path order, one chain of levels.
     [Fact]
     public void LevelsAreReadInPathOrderAsOneChain()
     {
@@ -50,7 +50,7 @@ public class StartTests
         }
     }
 
-    // Job 3: walls, targets and the start spot come from the image's pixels.
+    // Walls, targets and the start spot come from the image's pixels.
     [Fact]
     public void LevelImageBecomesTheHitmap()
     {
@@ -71,14 +71,14 @@ public class StartTests
             float angle;
             Assert.True(level.Raycast(level.HitmapToWorldCoordinate(60, 80), Vector3.up, 999, out normal, out hit, out angle));
             Assert.InRange(level.WorldToPixelCoordinate(hit).y, 240, 250);
-            Assert.True(Vector3.Dot(normal, Vector3.down) > 0.9f);
+            Assert.True(Vector3.Dot(normal, Vector3.up) < -0.9f);
             // The border is a wall too.
             Assert.True(level.Raycast(level.HitmapToWorldCoordinate(200, 80), Vector3.up, 999, out normal, out hit, out angle));
             Assert.InRange(level.WorldToPixelCoordinate(hit).y, 485, 496);
         }
     }
 
-    // Job 16: English texts, and German ones where the system language is German, through the
+    // English texts, and German ones where the system language is German, through the
     // start itself as a player would run it.
     [Fact]
     public void TextsFollowTheSystemLanguage()

@@ -19,7 +19,7 @@ public class StoreTests
 
     static bool PurchaseButtonWorks { get { return GameObject.FindGameObjectsWithTag("Untagged").Single(g => g.name == "Purchase").GetComponent<Button>().interactable; } }
 
-    // Job 12: an unpaid purchase goes through the dialog and please-wait to the failure message and
+    // An unpaid purchase goes through the dialog and please-wait to the failure message and
     // back to the options, and the game stays locked.
     [Fact]
     public void PurchaseFailsUnpaidAndReturnsToOptions()
@@ -41,7 +41,7 @@ public class StoreTests
         }
     }
 
-    // Job 12: where the platform is not Android the purchase dialog offers the restore; a paid
+    // Where the platform is not Android the purchase dialog offers the restore; a paid
     // purchase unlocks, thanks, and the status text and purchase button follow.
     [Fact]
     public void RestoreOffersAndPaidPurchaseUnlocks()
@@ -74,7 +74,7 @@ public class StoreTests
         return s;
     }
 
-    // Job 13: from 20 completed levels the locked game shows the paywall every fifth load; a
+    // From 20 completed levels the locked game shows the paywall every fifth load; a
     // failed purchase shows it again, and an ad lets the loading go on.
     [Fact]
     public void PaywallHoldsTheLoadUntilAnAd()
@@ -97,7 +97,7 @@ public class StoreTests
         }
     }
 
-    // Job 14: the rate dialog opens the store page or a mail; past 20 completed levels the rate box
+    // The rate dialog opens the store page or a mail; past 20 completed levels the rate box
     // shows every eleventh load, the first one included.
     [Fact]
     public void RateOpensTheStoreOrAMail()
@@ -117,7 +117,7 @@ public class StoreTests
         }
     }
 
-    // Job 15: with consent, events go out on load and win and ads may be personal; without it,
+    // With consent, events go out on load and win and ads may be personal; without it,
     // none go out and ads ask for non-personal ones. An unset choice asks on the menu.
     [Fact]
     public void ConsentGovernsAnalyticsAndAds()

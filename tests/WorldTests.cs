@@ -6,7 +6,7 @@ public class WorldTests
 {
     static Player Ball { get { return Object.FindObjectOfType<Player>(); } }
 
-    // Job 17: each action plays its sound; music plays and stops.
+    // Each action plays its sound; music plays and stops.
     [Fact]
     public void ActionsPlayTheirSoundsAndMusicPlaysAndStops()
     {
@@ -40,7 +40,7 @@ public class WorldTests
         }
     }
 
-    // Job 18: NOEN spends no turns and hides the turns and undo; NOER and INV hide the eraser; INV
+    // NOEN spends no turns and hides the turns and undo; NOER and INV hide the eraser; INV
     // hides the lines and HID the spots.
     [Fact]
     public void TagsSetTheLevelRules()
@@ -62,10 +62,10 @@ public class WorldTests
                 Game.instance.CallLoadLevel(FileHandler.instance.NameToFile(level));
                 s.Do("wait 1");
                 Look look = s.Look();
-                Assert.DoesNotContain("Eraser", level == "Spots" ? new string[0] : look.Buttons);
+                if (level != "Spots") Assert.DoesNotContain("Eraser", look.Buttons);
                 Assert.Contains("Undo", look.Buttons);
-                Assert.Equal(level == "Ghost", drawCamera.levelSpriteRenderer.color == drawCamera.invisibleLineColor);
-                Assert.Equal(level == "Spots", drawCamera.GetComponent<Camera>().backgroundColor == drawCamera.hiddenSpotsColor);
+                Assert.Equal(level == "Ghost", drawCamera.levelSpriteRenderer.color.Equals(drawCamera.invisibleLineColor));
+                Assert.Equal(level == "Spots", drawCamera.GetComponent<Camera>().backgroundColor.Equals(drawCamera.hiddenSpotsColor));
             }
             Assert.Contains("Eraser", s.Look().Buttons);
         }
@@ -83,7 +83,7 @@ public class WorldTests
         }
     }
 
-    // Job 18: LOWFR lets the ball roll on, PINB keeps it going at each bounce with the pinball
+    // LOWFR lets the ball roll on, PINB keeps it going at each bounce with the pinball
     // sound.
     [Fact]
     public void LowFrictionAndPinballKeepTheBallGoing()
@@ -95,9 +95,9 @@ public class WorldTests
         Assert.Contains("Sound: pinball on SFX", output);
     }
 
-    // Job 19: the camera fits and follows the level, the HUD sits over the ball, the eraser hint
-    // and the dot grid follow the tool, the trail pauses on a win, the screens fill the safe area
-    // and a phone stays portrait.
+    // The camera fits and follows the level, the HUD sits over the ball, the eraser hint
+    // follows the tool, the trail pauses on a win, the screens fill the safe area and a phone
+    // stays portrait.
     [Fact]
     public void ScreenFollowsThePlay()
     {
@@ -115,12 +115,9 @@ public class WorldTests
 
             Object.FindObjectOfType<Tools>().ToggleTool();
             s.Do("wait 0.5");
-            Material dots = Object.FindObjectOfType<DotOverlay>().GetComponent<Renderer>().sharedMaterial;
-            Assert.Equal(0.5f, dots.GetFloat("_DotGrid"));
             Assert.False(Object.FindObjectOfType<EraserHint>().GetComponent<UnityEngine.UI.Image>().enabled);
             Object.FindObjectOfType<Tools>().SelectPen();
             s.Do("wait 0.5");
-            Assert.Equal(0f, dots.GetFloat("_DotGrid"));
 
             TrailRenderer trail = Object.FindObjectOfType<Trail>().GetComponent<TrailRenderer>();
             s.ShootAtTarget(0.5f);

@@ -378,18 +378,6 @@ namespace UnityEngine
             if (value is Events.UnityEvent e) return e.Copy(d => MapValue(d, map));
             if (value is Delegate d && d.Target is Object target && map.TryGetValue(target, out mapped))
                 return Delegate.CreateDelegate(d.GetType(), mapped, d.Method);
-            if (value is Array array && typeof(Object).IsAssignableFrom(array.GetType().GetElementType()))
-            {
-                Array copy = (Array)array.Clone();
-                for (int i = 0; i < copy.Length; i++) copy.SetValue(MapValue(copy.GetValue(i), map), i);
-                return copy;
-            }
-            if (value is IList list && value.GetType().IsGenericType && typeof(Object).IsAssignableFrom(value.GetType().GetGenericArguments()[0]))
-            {
-                IList copy = (IList)Activator.CreateInstance(value.GetType());
-                foreach (object item in list) copy.Add(MapValue(item, map));
-                return copy;
-            }
             return value;
         }
     }

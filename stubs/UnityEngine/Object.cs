@@ -52,7 +52,7 @@ namespace UnityEngine
         public RequireComponent(Type type) { }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+    public enum PrimitiveType { Cube }
 
     public sealed class GameObject : Object
     {
@@ -167,12 +167,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-
-        internal override Object Clone()
-        {
-            GameObject copy = Engine.CloneHierarchy(gameObject);
-            return copy.components[gameObject.components.IndexOf(this)];
-        }
     }
 
     public class Behaviour : Component

@@ -109,7 +109,6 @@ namespace UnityEngine
         public Material(Shader shader) { name = shader.name; }
 
         public void SetFloat(string property, float value) { floats[property] = value; }
-        public float GetFloat(string property) { float v; return floats.TryGetValue(property, out v) ? v : 0; }
         public void SetTexture(string property, Texture texture) { textures[property] = texture; }
         public void SetTextureScale(string property, Vector2 scale) { textureScales[property] = scale; }
     }
@@ -118,7 +117,7 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
+        public Material material { get { return sharedMaterial; } }
     }
 
     public sealed class SpriteRenderer : Renderer
@@ -135,9 +134,7 @@ namespace UnityEngine
     // Particles are not drawn, so none are made.
     public sealed class ParticleSystem : Component
     {
-        internal MinMaxCurve startSpeed;
-
-        public MainModule main { get { return new MainModule(this); } }
+        public MainModule main { get { return new MainModule(); } }
 
         public void Play() { }
         public void Clear() { }
@@ -145,15 +142,12 @@ namespace UnityEngine
 
         public struct MainModule
         {
-            readonly ParticleSystem system;
-            internal MainModule(ParticleSystem system) { this.system = system; }
-            public MinMaxCurve startSpeed { get { return system.startSpeed; } set { system.startSpeed = value; } }
+            public MinMaxCurve startSpeed { set { } }
         }
 
         public struct MinMaxCurve
         {
-            public float constantMin, constantMax;
-            public MinMaxCurve(float min, float max) { constantMin = min; constantMax = max; }
+            public MinMaxCurve(float min, float max) { }
         }
     }
 
@@ -176,7 +170,7 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D { }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { SolidColor = 2, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {

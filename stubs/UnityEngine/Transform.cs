@@ -14,7 +14,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get { return parentTransform; } set { SetParent(value); } }
+        public Transform parent { get { return parentTransform; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
@@ -53,13 +53,11 @@ namespace UnityEngine
 
         public Vector3 eulerAngles
         {
-            get { return rotation.eulerAngles; }
             set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
         }
 
         public Vector3 right
         {
-            get { return rotation * Vector3.right; }
             set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
         }
 
