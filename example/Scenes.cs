@@ -168,8 +168,8 @@ public static class Scenes
         AddButton("Menu", play, menu.ToggleMenuHandler, -1, "menu");
         GameObject energyDisplay = UINode("Energy Display", play);
         menu.energyObject = energyDisplay;
-        UINode("Eraser Hint", play, typeof(Image), typeof(EraserHint)).GetComponent<Image>().sprite = NewSprite("eraser hint");
-        hudPosition hud = UINode("Ball HUD", play, typeof(Image), typeof(hudPosition)).GetComponent<hudPosition>();
+        UINode("Eraser Hint", eraserButton.transform, typeof(Image), typeof(EraserHint)).GetComponent<Image>().sprite = NewSprite("eraser hint");
+        hudPosition hud = UINode("Ball HUD", energyDisplay.transform, typeof(Image), typeof(hudPosition)).GetComponent<hudPosition>();
         hud.targetTransform = player.transform;
         hud.offset = new Vector2(0, 0.06f);
         hud.GetComponent<Image>().sprite = NewSprite("energy ring");

@@ -40,8 +40,8 @@ public class WorldTests
         }
     }
 
-    // NOEN spends no turns and hides the turns and undo; NOER and INV hide the eraser; INV
-    // hides the lines and HID the spots.
+    // NOEN spends no turns and hides the turns, the ball's ring and undo; NOER and INV hide the
+    // eraser and its hint; INV hides the lines and HID the spots.
     [Fact]
     public void TagsSetTheLevelRules()
     {
@@ -53,6 +53,7 @@ public class WorldTests
             Look free = s.Look();
             Assert.DoesNotContain("Undo", free.Buttons);
             Assert.DoesNotContain("energy circle", free.Images);
+            Assert.DoesNotContain("energy ring", free.Images);
             s.Aim(free.Ball + new Vector2(300, 50));
             Assert.Equal(12, Energy.instance.energy);
 
@@ -63,6 +64,7 @@ public class WorldTests
                 s.Do("wait 1");
                 Look look = s.Look();
                 if (level != "Spots") Assert.DoesNotContain("Eraser", look.Buttons);
+                Assert.Equal(level == "Spots", look.Images.Contains("eraser hint"));
                 Assert.Contains("Undo", look.Buttons);
                 Assert.Equal(level == "Ghost", drawCamera.levelSpriteRenderer.color.Equals(drawCamera.invisibleLineColor));
                 Assert.Equal(level == "Spots", drawCamera.GetComponent<Camera>().backgroundColor.Equals(drawCamera.hiddenSpotsColor));
