@@ -100,17 +100,14 @@ namespace UnityEngine
         public static void DisableKeyword(string keyword) { keywords.Remove(keyword); }
     }
 
+    // Materials are not drawn, so their properties are not kept.
     public sealed class Material : Object
     {
-        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, Texture> textures = new Dictionary<string, Texture>();
-        readonly Dictionary<string, Vector2> textureScales = new Dictionary<string, Vector2>();
-
         public Material(Shader shader) { name = shader.name; }
 
-        public void SetFloat(string property, float value) { floats[property] = value; }
-        public void SetTexture(string property, Texture texture) { textures[property] = texture; }
-        public void SetTextureScale(string property, Vector2 scale) { textureScales[property] = scale; }
+        public void SetFloat(string property, float value) { }
+        public void SetTexture(string property, Texture texture) { }
+        public void SetTextureScale(string property, Vector2 scale) { }
     }
 
     public class Renderer : Component
