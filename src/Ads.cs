@@ -40,6 +40,7 @@ public class Ads : MonoBehaviour
         }
 
 		string adID = Debug.isDebugBuild ? adIDAndroidTest : adIDAndroidLive;
+		if (interstitial != null) interstitial.Destroy();
 		interstitial = new InterstitialAd(adID);
         adOpen = false;
         

@@ -251,11 +251,11 @@ public class Dialog : MonoBehaviour {
             case TYPE.PURCHASE_RESTORE:
                 InAppPurchases.instance.RestorePurchases();
 
-                // This starts one fade-out, and the shared fade after the switch starts a second,
-                // running in parallel.
+                // This starts the fade-out and returns, so the shared fade after the switch does not
+                // start a second one.
                 StartCoroutine(FadeRoutine(false, false));
 
-                break;
+                return;
             case TYPE.NPA:
                 Settings.SetNPA(2);
                 AnalyticsManager.instance.SetNPA(false);

@@ -3,6 +3,7 @@ using UnityEngine;
 public class DotOverlay : MonoBehaviour {
 
     public Material material;
+    float dotGrid;
 
 
     // Use this for initialization
@@ -23,7 +24,7 @@ public class DotOverlay : MonoBehaviour {
 
 
     System.Collections.IEnumerator Fade(bool fadeIn) {
-        float origin = fadeIn ? 0f : 0.5f;
+        float origin = dotGrid;
         float target = fadeIn ? 0.5f : 0f;
 
         // Shared material: the change affects every renderer using it and persists beyond this
@@ -36,6 +37,7 @@ public class DotOverlay : MonoBehaviour {
             t = Mathf.Clamp01(t + 5.0f * Time.deltaTime);
 
             float a = (1 - t) * origin + t * target;
+            dotGrid = a;
             material.SetFloat("_DotGrid", a);
 
             yield return 0;

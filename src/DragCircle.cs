@@ -37,7 +37,7 @@ public class DragCircle : MonoBehaviour
     }
 
     /// <summary>
-    /// Over about 0.25 s it grows the scale by 2 for a shot or shrinks it by 2 otherwise, fading
+    /// Over about 0.25 s it grows the scale by 2 for a shot or shrinks it to zero otherwise, fading
     /// out as it goes. Then it parks the circle off-screen and resets the radius so the next drag
     /// eases in from zero.
     /// </summary>
@@ -46,7 +46,7 @@ public class DragCircle : MonoBehaviour
         float a = 0;
         Vector3 startScale = transform.localScale;
 
-        float dir = goOut ? 2 : -2;
+        float dir = goOut ? 2 : -startScale.x;
 
         while (a < 1)
         {

@@ -46,6 +46,7 @@ public class DrawCamera : MonoBehaviour
 	private void CreateNewRendertexture(int width, int height)
 	{
 		Debug.Log("Creating new render texture.");
+		if (renderTexture != null) renderTexture.Release();
 		renderTexture = new RenderTexture(width, height, 0);
 		camera.targetTexture = renderTexture;
 		// Materials are shared, so every renderer using them sees the new texture.

@@ -51,6 +51,7 @@ public class Energy : MonoBehaviour {
             energy = FileHandler.instance.loadedFile.turns;
 
             text.text = "";
+            StopAllCoroutines();
             StartCoroutine(UpdateEnergyBar(1));
         }
     }
@@ -100,6 +101,7 @@ public class Energy : MonoBehaviour {
             // Each release costs one whole energy and animates 10x faster than the level-start
             // fill.
             energy = Mathf.Clamp(energy - 1, 0, MAX_ENERGY);
+            StopAllCoroutines();
             StartCoroutine(UpdateEnergyBar(10));
         }
     }
@@ -116,8 +118,9 @@ public class Energy : MonoBehaviour {
     }
 
     private void OnUndo() {
-        // Sets the value without refreshing the UI; the display updates on the next change.
-        energy = 10;
+        // The restored drawing starts again with the level's own turns.
+        energy = FileHandler.instance.loadedFile.turns;
+        UpdateUI();
     }
 
     void OnDestroy () {

@@ -126,7 +126,7 @@ public class FileExplorer : MonoBehaviour {
             content.anchoredPosition = new Vector2(0, -scrollToTransform.anchoredPosition.y - 300);
         } else {
             // With no current item, the list opens at its middle.
-            content.anchoredPosition = new Vector2(0, -content.sizeDelta.y * 0.5f);
+            content.anchoredPosition = new Vector2(0, content.sizeDelta.y * 0.5f);
         }
         scrollRect.elasticity = defaultElasticity;
 

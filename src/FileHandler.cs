@@ -15,6 +15,7 @@ public class FileHandler : MonoBehaviour
 	private File previousFile;
 	private void Start()
 	{
+		if (init) return;
 		instance = this;
 		BetterStreamingAssets.Initialize();
 		files = new File(null, "", "", isFolder: true);
@@ -47,11 +48,11 @@ public class FileHandler : MonoBehaviour
 	}
 	private File GetDirectory(File parent, string path)
 	{
-		// Folders are matched by segment name alone, so equal names under different parents share
-		// one node.
+		// Folders are matched by segment name under their parent, so equal names under different
+		// parents stay apart.
 		foreach (File directory in directories)
 		{
-			if (path.Equals(directory.path))
+			if (path.Equals(directory.path) && directory.parent == parent)
 			{
 				return directory;
 			}
@@ -104,8 +105,8 @@ public class FileHandler : MonoBehaviour
 	}
 	public File GetFiles()
 	{
-		// Lets callers read the tree before Start has run; Start also runs once normally,
-		// rebuilding it.
+		// Lets callers read the tree before Start has run; when Start then runs normally, it keeps
+		// the tree already built.
 		if (!init)
 		{
 			Start();
@@ -158,6 +159,7 @@ public class FileHandler : MonoBehaviour
 	{
 		byte[] array = BetterStreamingAssets.ReadAllBytes(file.path);
 		loadedFile = file;
+		if (loadedTexture != null) Destroy(loadedTexture);
 		// The initial size is replaced by the image's own size once LoadImage succeeds.
 		loadedTexture = new Texture2D(730, 1200);
 		loadedTexture.LoadImage(array);

@@ -48,6 +48,7 @@ public class Level : MonoBehaviour
 
     public void LoadLevel(bool loadNew)
     {        
+        Texture2D oldTexture = texture;
         if (loadNew)
         {
             Texture2D t = fileHandler.loadedTexture;
@@ -61,6 +62,8 @@ public class Level : MonoBehaviour
             texture = Instantiate<Texture2D>(textureBackup);
             TextureLoadCompleted(texture, true);
         }
+        // The file handler's texture is its own; a copy made here goes once it is replaced.
+        if (oldTexture != null && oldTexture != texture && oldTexture != fileHandler.loadedTexture) Destroy(oldTexture);
     }
 
     
@@ -68,6 +71,7 @@ public class Level : MonoBehaviour
     public void TextureLoadCompleted(Texture2D texture, bool resetTargets)
     {
         this.texture = texture;
+        if (textureBackup != null) { Destroy(GetComponent<SpriteRenderer>().sprite); Destroy(textureBackup); }
         
         Sprite s = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
         GetComponent<SpriteRenderer>().sprite = s;
@@ -148,7 +152,7 @@ public class Level : MonoBehaviour
     {
         List<Vector2> positionsMinimized = new List<Vector2>();
         List<int> nPositionsInPositionsMinimized = new List<int>();
-        for (int p = 0; p < positionsRaw.Count - 1; p++)
+        for (int p = 0; p < positionsRaw.Count; p++)
         {
             if (p == 0)
             {
@@ -226,8 +230,8 @@ public class Level : MonoBehaviour
     public bool CheckCollision(Vector3 worldPos, int w, int h)
     {
         Vector2 normalizedPosition = WorldToNormalizedCoordinate(worldPos);
-        int x = Mathf.RoundToInt(normalizedPosition.x * texture.width - 0.5f * w);
-        int y = Mathf.RoundToInt(normalizedPosition.y * texture.height - 0.5f * h);
+        int x = Mathf.Clamp(Mathf.RoundToInt(normalizedPosition.x * texture.width - 0.5f * w), 0, texture.width - w);
+        int y = Mathf.Clamp(Mathf.RoundToInt(normalizedPosition.y * texture.height - 0.5f * h), 0, texture.height - h);
         Color[] pixels = texture.GetPixels(x, y, w, h);
 
         foreach (Color c in pixels)
@@ -517,7 +521,7 @@ public class Level : MonoBehaviour
         x = (x - 0.5f) * 2 * levelBounds.extents.x;
         y = (y - 0.5f) * 2 * levelBounds.extents.y;
 
-        return (Vector2)transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.x, 0));
+        return (Vector2)transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.y, 0));
     }
 
     public Vector2 WorldToPixelCoordinate(Vector3 worldPos)
@@ -556,7 +560,7 @@ public class Level : MonoBehaviour
 
         x = (x - 0.5f) * 2 * levelBounds.extents.x;
         y = (y - 0.5f) * 2 * levelBounds.extents.y;
-        return transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.x, 0));
+        return transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.y, 0));
     }
 
     private IEnumerator FadeInLines() {

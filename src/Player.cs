@@ -204,7 +204,7 @@ public class Player : MonoBehaviour
             nextNormal = normal;
             nextContactPoint = hitPos;
             nextNormalizedHitAngle = normalizedAngle;
-            lastSqrDistanceToContact = Vector2.SqrMagnitude(transform.position - nextContactPoint);
+            lastSqrDistanceToContact = Vector2.SqrMagnitude(pos - nextContactPoint);
         }
     }
 

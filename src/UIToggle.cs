@@ -19,6 +19,7 @@ public class UIToggle : MonoBehaviour
 
 	public ToggleType toggleType;
 	public bool isOn;
+	float knobX;
 
 	void OnEnable()
 	{
@@ -93,9 +94,10 @@ public class UIToggle : MonoBehaviour
 
 	IEnumerator UpdateGraphics(bool animate)
 	{
-        // The knob sits at +x when on and -x when off, reusing the size of its current x. A knob
-        // starting at x = 0 never moves.
-        float posX = Mathf.Abs(toggleImage.rectTransform.anchoredPosition.x);
+        // The knob sits at +x when on and -x when off, reusing the size of its x when first read. A
+        // knob starting at x = 0 never moves.
+        if (knobX == 0) knobX = Mathf.Abs(toggleImage.rectTransform.anchoredPosition.x);
+        float posX = knobX;
         if (!isOn) posX = -posX;
 
         Vector2 origin = toggleImage.rectTransform.anchoredPosition;

@@ -31,6 +31,7 @@ public class CallsTests
             int gridX, gridY;
             level.WorldToGridPosition(world, out gridX, out gridY);
             Assert.Equal(new[] { 10, 54 }, new[] { gridX, gridY });
+            Assert.True(level.CheckCollision(level.HitmapToWorldCoordinate(1, 1), 10, 10), "a block at the corner stays inside the image");
         }
     }
 
@@ -52,6 +53,14 @@ public class CallsTests
             GameObject box = GameObject.FindGameObjectsWithTag("Untagged").Single(g => g.name == "Box");
             Assert.Equal(new Vector3(1, 2, 0), box.transform.position);
             Assert.Null(box.GetComponent<Collider>());
+
+            // Read before its Start has run, the tree stays whole when Start comes.
+            FileHandler early = new GameObject("Files").AddComponent<FileHandler>();
+            early.GetFiles();
+            s.Do("wait 0.1");
+            List<File> levels = early.GetFiles().children.Single().children.Single().children;
+            Assert.Equal(new[] { "One", "Two" }, levels.Select(f => f.name));
+            Assert.Same(levels[0], early.GetFirstFile());
         }
     }
 }

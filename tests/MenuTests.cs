@@ -73,8 +73,10 @@ public class MenuTests
             Assert.False(Settings.GetSFXOn());
             Assert.DoesNotContain("Sound:", toggled);
             Assert.DoesNotContain("Sound:", s.Do("press Back", "wait 1", "press Options", "wait 1"));
-            s.Do("press Share Data", "wait 1");
+            s.Do("press Share Data", "wait 0.1", "press Share Data", "wait 0.1", "press Share Data", "wait 1");
             Assert.Equal(Settings.NPA_DECLINE, Settings.GetNPA());
+            UIToggle share = Object.FindObjectOfType<Menu>().GetComponentsInChildren<UIToggle>(true).Single(t => t.toggleType == UIToggle.ToggleType.SHARE_DATA);
+            Assert.Equal(-40, share.toggleImage.rectTransform.anchoredPosition.x);
             s.Do("press Sound", "wait 1");
             Assert.Contains("Sound: tap", s.Do("press Back", "wait 1"));
         }

@@ -60,6 +60,9 @@ public class PlayTests
         using (Session s = new Session(("D/A/01 One.png", two), ("D/A/02 Two.png", Drawing.Simple())))
         {
             s.Begin();
+            Texture2D first = FileHandler.instance.loadedTexture;
+            Object.FindObjectOfType<Menu>().UndoHandler();
+            s.Do("wait 4");
             s.ShootAtTarget(6);
             Assert.Single(s.Look().Targets);
             Assert.Equal("One", Game.instance.file.name);
@@ -69,6 +72,7 @@ public class PlayTests
             Assert.True(Settings.GetLevelCompleted("One"));
             Assert.Equal(1, Settings.GetCompletedLevelCount());
             Assert.Equal("Two", Game.instance.file.name);
+            Assert.True(first == null, "the image of the level before is gone");
 
             s.ShootAtTarget(4);
             Assert.True(Settings.GetLevelCompleted("A"));
@@ -144,13 +148,19 @@ public class PlayTests
             EraseWall(s);
             s.Do("press Undo", "wait 1");
             Assert.Contains("Start this drawing again? The strokes and turns of this try will be lost.", s.Look().Texts);
+            Sprite erased = Level.instance.GetComponent<SpriteRenderer>().sprite;
             s.Do("press Restart", "wait 1");
             Assert.InRange(WallAbove(start), 225, 240);
             Assert.Equal(12, Energy.instance.energy);
+            Assert.True(erased == null, "the sprite of the erased drawing is gone");
 
             EraseWall(s);
+            Texture2D copy = (Texture2D)typeof(Level).GetField("texture", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Level.instance);
             s.Do("press Restore Drawing");
             Assert.InRange(WallAbove(start), 225, 240);
+            Assert.True(copy == null, "the erased copy is gone");
+            Assert.Equal(12, Energy.instance.energy);
+            Assert.Contains("12", s.Look().Texts);
         }
     }
 }

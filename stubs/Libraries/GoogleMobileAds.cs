@@ -54,6 +54,9 @@ namespace GoogleMobileAds.Api
 
         public bool IsLoaded() { return loaded; }
 
+        // A destroyed ad is gone: it no longer counts as loaded, so it cannot be shown.
+        public void Destroy() { loaded = false; }
+
         public void Show()
         {
             if (!loaded) return;

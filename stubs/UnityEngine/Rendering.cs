@@ -78,6 +78,9 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
+
+        // Nothing is drawn, so there is no picture memory to free.
+        public void Release() { }
     }
 
     public sealed class Sprite : Object
