@@ -38,13 +38,13 @@ public class File
 		// suffix; otherwise turns stays 12.
 		if (fileNameWithoutExtension.Length > 3)
 		{
-			string text = fileNameWithoutExtension.Substring(0, fileNameWithoutExtension.Length - 3);
-			string text2 = fileNameWithoutExtension.Substring(fileNameWithoutExtension.Length - 3, 3);
-			if (Regex.Match(text2, " [0-9]{2}$").Success)
+			string nameWithoutTurns = fileNameWithoutExtension.Substring(0, fileNameWithoutExtension.Length - 3);
+			string turnsSuffix = fileNameWithoutExtension.Substring(fileNameWithoutExtension.Length - 3, 3);
+			if (Regex.Match(turnsSuffix, " [0-9]{2}$").Success)
 			{
-				int.TryParse(text2, out var result);
-				name = text;
-				turns = result;
+				int.TryParse(turnsSuffix, out var parsedTurns);
+				name = nameWithoutTurns;
+				turns = parsedTurns;
 			}
 			else
 			{
@@ -59,11 +59,11 @@ public class File
 		// sorting by path.
 		if (name.Length > 3)
 		{
-			string text3 = name.Substring(0, 3);
-			string text4 = name.Substring(3, name.Length - 3);
-			if (Regex.Match(text3, "[0-9]{2} ").Success)
+			string prefix = name.Substring(0, 3);
+			string nameWithoutPrefix = name.Substring(3, name.Length - 3);
+			if (Regex.Match(prefix, "[0-9]{2} ").Success)
 			{
-				name = text4;
+				name = nameWithoutPrefix;
 			}
 		}
 		// Each tag is swapped for a space and flags the rule; tags may appear anywhere and in any
@@ -77,9 +77,9 @@ public class File
 		hiddenSpots = GetFileProperties("\\s*HID\\s*", ref name);
 		hiddenFolder = GetFileProperties("\\s*HFOL\\s*", ref name);
 		pathToHiddenFolder = GetFileProperties("\\s*PATHTO\\s*", ref name);
-		// An empty char array trims whitespace, removing spaces left by tag removal.
-		name = name.TrimStart(new char[0]);
-		name = name.TrimEnd(new char[0]);
+		// Trims the spaces left by tag removal.
+		name = name.TrimStart();
+		name = name.TrimEnd();
 		// Completion is keyed by the cleaned name, so two levels with the same cleaned name share
 		// progress.
 		isCompleted = Settings.GetLevelCompleted(name);

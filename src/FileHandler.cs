@@ -6,7 +6,7 @@ public class FileHandler : MonoBehaviour
 {
 	public static FileHandler instance;
 	private bool init;
-	private File files;
+	private File root;
 	private List<string> texturePaths = new List<string>();
 	private List<File> directories = new List<File>();
 	private List<File> allLevelFiles = new List<File>();
@@ -18,21 +18,21 @@ public class FileHandler : MonoBehaviour
 		if (init) return;
 		instance = this;
 		BetterStreamingAssets.Initialize();
-		files = new File(null, "", "", isFolder: true);
-		string[] files2 = BetterStreamingAssets.GetFiles("/", "*.png", SearchOption.AllDirectories);
+		root = new File(null, "", "", isFolder: true);
+		string[] paths = BetterStreamingAssets.GetFiles("/", "*.png", SearchOption.AllDirectories);
 		// Ordinal sort fixes level order, so numeric name prefixes control sequence.
-		System.Array.Sort(files2, (string x, string y) => string.Compare(x, y));
-		Debug.Log("Found files: " + files2.Length);
-		for (int i = 0; i < files2.Length; i++)
+		System.Array.Sort(paths, (string x, string y) => string.Compare(x, y));
+		Debug.Log("Found files: " + paths.Length);
+		for (int i = 0; i < paths.Length; i++)
 		{
-			string[] array = files2[i].Split('/');
-			File parent = files;
+			string[] segments = paths[i].Split('/');
+			File parent = root;
 			// Every path segment except the last becomes a folder node under the root.
-			for (int j = 0; j < array.Length - 1; j++)
+			for (int j = 0; j < segments.Length - 1; j++)
 			{
-				parent = GetDirectory(parent, array[j]);
+				parent = GetDirectory(parent, segments[j]);
 			}
-			File file = new File(parent, files2[i], array[array.Length - 1], isFolder: false);
+			File file = new File(parent, paths[i], segments[segments.Length - 1], isFolder: false);
 			parent.children.Add(file);
 			// Links all levels into one chain across folders in sorted order.
 			if (previousFile != null)
@@ -93,9 +93,9 @@ public class FileHandler : MonoBehaviour
 			}
 			for (int j = 0; j < directories.Length; j++)
 			{
-				File file2 = new File(parent, directories[j], Path.GetFileName(directories[j]), isFolder: true);
-				parent.children.Add(file2);
-				ReadFolder(file2);
+				File folder = new File(parent, directories[j], Path.GetFileName(directories[j]), isFolder: true);
+				parent.children.Add(folder);
+				ReadFolder(folder);
 			}
 		}
 		catch (IOException)
@@ -111,7 +111,7 @@ public class FileHandler : MonoBehaviour
 		{
 			Start();
 		}
-		return files;
+		return root;
 	}
 	public List<File> GetCurrentlyLoadedWithFolders()
 	{
@@ -135,8 +135,8 @@ public class FileHandler : MonoBehaviour
 	{
 		// Clamped to the last level once the index passes the level count; an empty list throws
 		// here.
-		int num = Mathf.Min(Game.LevelIndex, allLevelFiles.Count - 1);
-		return allLevelFiles[num];
+		int index = Mathf.Min(Game.LevelIndex, allLevelFiles.Count - 1);
+		return allLevelFiles[index];
 	}
 	public File GetFirstFile()
 	{
@@ -144,11 +144,11 @@ public class FileHandler : MonoBehaviour
 	}
 	public File NameToFile(string name)
 	{
-		foreach (File allLevelFile in allLevelFiles)
+		foreach (File levelFile in allLevelFiles)
 		{
-			if (allLevelFile.name.Equals(name))
+			if (levelFile.name.Equals(name))
 			{
-				return allLevelFile;
+				return levelFile;
 			}
 		}
 		Debug.LogError("File not found.");
@@ -157,12 +157,12 @@ public class FileHandler : MonoBehaviour
 	}
 	public IEnumerator LoadImage(File file)
 	{
-		byte[] array = BetterStreamingAssets.ReadAllBytes(file.path);
+		byte[] bytes = BetterStreamingAssets.ReadAllBytes(file.path);
 		loadedFile = file;
 		if (loadedTexture != null) Destroy(loadedTexture);
 		// The initial size is replaced by the image's own size once LoadImage succeeds.
 		loadedTexture = new Texture2D(730, 1200);
-		loadedTexture.LoadImage(array);
+		loadedTexture.LoadImage(bytes);
 		// Yields one frame before finishing so callers can wait on the load.
 		yield return 0;
 		Debug.Log("Texture loaded: " + file.path);
