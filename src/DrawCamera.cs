@@ -21,29 +21,29 @@ public class DrawCamera : MonoBehaviour
 	}
 	private void Init()
 	{
-		float f = 1f;
+		float resolutionScale = 1f;
 		// Texture keeps the level's aspect; width is the screen width in pixels, e.g. 1080 wide
 		// and extents 4 by 6 give 1080x1620.
-		float f2 = Level.instance.levelBounds.extents.y / Level.instance.levelBounds.extents.x;
+		float heightToWidth = Level.instance.levelBounds.extents.y / Level.instance.levelBounds.extents.x;
 		camera.orthographicSize = Level.instance.levelBounds.extents.y;
-		int num = Mathf.RoundToInt((float)Screen.width * f);
-		int num2 = Mathf.RoundToInt((float)Screen.width * f2 * f);
+		int width = Mathf.RoundToInt(Screen.width * resolutionScale);
+		int height = Mathf.RoundToInt(Screen.width * heightToWidth * resolutionScale);
 		// A new texture is made only when missing or resized; otherwise the existing one is just
 		// cleared.
 		if (renderTexture == null)
 		{
-			CreateNewRendertexture(num, num2);
+			CreateNewRenderTexture(width, height);
 		}
-		else if (renderTexture.width != num || renderTexture.height != num2)
+		else if (renderTexture.width != width || renderTexture.height != height)
 		{
-			CreateNewRendertexture(num, num2);
+			CreateNewRenderTexture(width, height);
 		}
 		else
 		{
 			Clear();
 		}
 	}
-	private void CreateNewRendertexture(int width, int height)
+	private void CreateNewRenderTexture(int width, int height)
 	{
 		Debug.Log("Creating new render texture.");
 		if (renderTexture != null) renderTexture.Release();
@@ -80,9 +80,9 @@ public class DrawCamera : MonoBehaviour
 		camera.Render();
 		camera.clearFlags = CameraClearFlags.Nothing;
 		camera.enabled = true;
-		float value = ((!FileHandler.instance.loadedFile.invisibleLines) ? 1 : 0);
-		levelSpriteRenderer.color = ((!FileHandler.instance.loadedFile.invisibleLines) ? defaultLineColor : invisibleLineColor);
-		levelSpriteRenderer.sharedMaterial.SetFloat("_NoiseAmount", value);
+		float noiseAmount = FileHandler.instance.loadedFile.invisibleLines ? 0 : 1;
+		levelSpriteRenderer.color = FileHandler.instance.loadedFile.invisibleLines ? invisibleLineColor : defaultLineColor;
+		levelSpriteRenderer.sharedMaterial.SetFloat("_NoiseAmount", noiseAmount);
 		if (FileHandler.instance.loadedFile.invisibleLines || FileHandler.instance.loadedFile.hiddenSpots)
 		{
 			// Noise is turned off globally whenever either special rule is active.

@@ -59,7 +59,7 @@ public class Level : MonoBehaviour
         }
         else
         {
-            texture = Instantiate<Texture2D>(textureBackup);
+            texture = Instantiate(textureBackup);
             TextureLoadCompleted(texture, true);
         }
         // The file handler's texture is its own; a copy made here goes once it is replaced.
@@ -78,7 +78,7 @@ public class Level : MonoBehaviour
         if (GetComponent<BoxCollider2D>() != null) Destroy(GetComponent<BoxCollider2D>());
         levelBounds = gameObject.AddComponent<BoxCollider2D>().bounds;        
         
-        textureBackup = Instantiate<Texture2D>(texture);
+        textureBackup = Instantiate(texture);
         
         UpdateHitMap(resetTargets);
         StartCoroutine(FadeInLines());
@@ -112,8 +112,8 @@ public class Level : MonoBehaviour
                 int c = x + y * textureWidth;
 
                 bool s = (colors[c].b < 0.2f && colors[c].r < 0.2f) || (x == 0 || x == textureWidth - 1 || y == 0 || y == textureHeight - 1);
-                bool t = colors[c].r > 0.9f && colors[x + y * textureWidth].g < 0.2f;
-                bool o = colors[c].b > 0.9f && colors[x + y * textureWidth].g < 0.2f;
+                bool t = colors[c].r > 0.9f && colors[c].g < 0.2f;
+                bool o = colors[c].b > 0.9f && colors[c].g < 0.2f;
 
                 hitmap[x, y].solid = s;
                 hitmap[x, y].target = t;
@@ -252,20 +252,20 @@ public class Level : MonoBehaviour
         List<RaycastHit> hitPosList = new List<RaycastHit>();
         normalizedHitAngle = 0.5f;
         
-        int cuttedJump = int.MaxValue;
+        int hitStep = int.MaxValue;
 
-        Vector2 startPos0 = Vector3.Scale(normalized, new Vector2(texture.width, texture.height));
+        Vector2 startPos = Vector3.Scale(normalized, new Vector2(texture.width, texture.height));
 
-        int xGridPosition = Mathf.RoundToInt(startPos0.x);
-        int yGridPosition = Mathf.RoundToInt(startPos0.y);
+        int xGridPosition = Mathf.RoundToInt(startPos.x);
+        int yGridPosition = Mathf.RoundToInt(startPos.y);
 
         RaycastHit hit = null;
 
         bool hitObstacle = false;
         for (int j = 0; j < maxWidth && j < distance; j++)
         {
-            int x = Mathf.RoundToInt(startPos0.x + j * dir.x);
-            int y = Mathf.RoundToInt(startPos0.y + j * dir.y);
+            int x = Mathf.RoundToInt(startPos.x + j * dir.x);
+            int y = Mathf.RoundToInt(startPos.y + j * dir.y);
 
             if (x < 0 || x >= texture.width || y < 0 || y >= texture.height)
             {
@@ -284,7 +284,7 @@ public class Level : MonoBehaviour
 
                 hit = new RaycastHit(new Vector3(xGridPosition, yGridPosition, 0), 0);
                 
-                cuttedJump = Mathf.Min(j, cuttedJump);
+                hitStep = Mathf.Min(j, hitStep);
                 break;
             }
 
@@ -298,10 +298,8 @@ public class Level : MonoBehaviour
             return false;
         }
 
-        Vector2 startPos = Vector3.Scale(normalized, new Vector2(texture.width, texture.height));
-
-        int xHit = Mathf.RoundToInt(startPos.x + (cuttedJump - 1) * dir.x);
-        int yHit = Mathf.RoundToInt(startPos.y + (cuttedJump - 1) * dir.y);
+        int xHit = Mathf.RoundToInt(startPos.x + (hitStep - 1) * dir.x);
+        int yHit = Mathf.RoundToInt(startPos.y + (hitStep - 1) * dir.y);
 
         worldHitPosition = HitmapToWorldCoordinate(xHit, yHit);
 
@@ -314,7 +312,7 @@ public class Level : MonoBehaviour
             }
             else
             {
-                Vector2 modifiedStart = startPos + o * new Vector2(dir.y, -dir.x) * 1;
+                Vector2 modifiedStart = startPos + o * new Vector2(dir.y, -dir.x);
 
                 xGridPosition = Mathf.RoundToInt(startPos.x);
                 yGridPosition = Mathf.RoundToInt(startPos.y);
@@ -340,7 +338,7 @@ public class Level : MonoBehaviour
                     if (hitObstacle)
                     {
                         if ((Mathf.Abs(xGridPosition - hit.hitPos.x) < 40) && (Mathf.Abs(yGridPosition - hit.hitPos.y) < 40))
-                            hitPosList.Add(new RaycastHit(new Vector3(xGridPosition, yGridPosition, 0), j - cuttedJump));
+                            hitPosList.Add(new RaycastHit(new Vector3(xGridPosition, yGridPosition, 0), j - hitStep));
 
                         break;
                     }
@@ -410,7 +408,7 @@ public class Level : MonoBehaviour
     void Walker(int xPos, int yPos, Vector2 walkDirection, bool cw, ref List<Vector3> boundary)
     {
         bool startFind = true;
-        Vector2 noPoll = Rotate(walkDirection, !cw);
+        Vector2 avoidDirection = Rotate(walkDirection, !cw);
         for (int i = 0; i < 20; i++)
         {
             xPos += (int)walkDirection.x;
@@ -418,7 +416,7 @@ public class Level : MonoBehaviour
             if (xPos < 0 || xPos >= texture.width || yPos < 0 || yPos >= texture.height)
             {
                 Vector2 n = Rotate(walkDirection, cw);
-                if (n.Equals(noPoll)) // Avoid infinite loop
+                if (n.Equals(avoidDirection)) // Avoid infinite loop
                 {
                     n = Rotate(n, cw);
                 }
@@ -427,12 +425,12 @@ public class Level : MonoBehaviour
             }
             else if (hitmap[xPos, yPos].solid)
             {
-                Vector2 nk = Rotate(walkDirection, cw);
-                if (nk.Equals(noPoll)) // Avoid infinite loop
+                Vector2 n = Rotate(walkDirection, cw);
+                if (n.Equals(avoidDirection)) // Avoid infinite loop
                 {
-                    nk = Rotate(nk, cw);
+                    n = Rotate(n, cw);
                 }
-                walkDirection = nk;
+                walkDirection = n;
                 startFind = true;
             }
             else
@@ -457,7 +455,7 @@ public class Level : MonoBehaviour
         {
             mean += hitPosList[i].reference;
         }
-        mean = mean / (float)hitPosList.Count;
+        mean = mean / hitPosList.Count;
 
         // Find std
         float std = 0;
@@ -465,7 +463,7 @@ public class Level : MonoBehaviour
         {
             std += Mathf.Abs(hitPosList[i].reference - mean);
         }
-        std = std / (float)hitPosList.Count;
+        std = std / hitPosList.Count;
 
         // Cut values
         List<RaycastHit> hitPosListNew = new List<RaycastHit>();
@@ -521,7 +519,7 @@ public class Level : MonoBehaviour
         x = (x - 0.5f) * 2 * levelBounds.extents.x;
         y = (y - 0.5f) * 2 * levelBounds.extents.y;
 
-        return (Vector2)transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.y, 0));
+        return transform.TransformPoint(new Vector3(x / transform.localScale.x, y / transform.localScale.y, 0));
     }
 
     public Vector2 WorldToPixelCoordinate(Vector3 worldPos)

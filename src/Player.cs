@@ -137,14 +137,14 @@ public class Player : MonoBehaviour
                 if (speed > 1f)
                 {
                     // Particles spray along the surface normal turned by 30 degrees.
-                    collisionParticleSystem.transform.up = (Quaternion.Euler(0, 0, 30) * (nextNormal));
+                    collisionParticleSystem.transform.up = Quaternion.Euler(0, 0, 30) * nextNormal;
 
                     Debug.DrawRay(collisionParticleSystem.transform.position, nextNormal, Color.black, 0.3f);
                     // Steeper hits give faster particles: at speed 10 and angle 1, base 1.5, range
                     // 1.2 to 1.5.
                     float particleSpeed = Mathf.Max(5, speed) * (0.05f + 0.1f * nextNormalizedHitAngle);
                     collisionParticleSystem.transform.position = interpolatedPlayerPosition;
-                    collisionParticleSystemMain.startSpeed = new ParticleSystem.MinMaxCurve(particleSpeed * 0.8f, particleSpeed * 1f);
+                    collisionParticleSystemMain.startSpeed = new ParticleSystem.MinMaxCurve(particleSpeed * 0.8f, particleSpeed);
                     collisionParticleSystem.Emit(Random.Range(2, 4));
 
                     cameraManager.ScreenShake(velocity * speed);
@@ -175,7 +175,7 @@ public class Player : MonoBehaviour
 
         for (int n = 0; n < steps; n++)
         {
-            float t = (((float)n + 1f) / (float)steps);
+            float t = (n + 1f) / steps;
             Vector3 currentCheckpoint = (1 - t) * transform.position + t * interpolatedPlayerPosition;
             DoCheckCollision(currentCheckpoint, speed);
         }
