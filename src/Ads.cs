@@ -50,7 +50,7 @@ public class Ads : MonoBehaviour
         interstitial.OnAdClosed += OnAdClosed;
         interstitial.OnAdLeavingApplication += OnAdLeavingApplication;
 
-        string npa = Settings.GetNPA() == 1 ? "0" : "1";
+        string npa = Settings.GetNPA() == Settings.NPA_ALLOW ? "0" : "1";
         
         AdRequest request = new AdRequest.Builder()
             .AddExtra("npa", npa)

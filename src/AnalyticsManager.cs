@@ -25,9 +25,9 @@ public class AnalyticsManager : MonoBehaviour {
         if (!completed)
             return;
 
-        Analytics.limitUserTracking = Settings.GetNPA() != 1;
+        Analytics.limitUserTracking = Settings.GetNPA() != Settings.NPA_ALLOW;
         
-        if (Settings.GetNPA() == 1)
+        if (Settings.GetNPA() == Settings.NPA_ALLOW)
         {
             string eventName = "Level loaded";
             Dictionary<string, object> data = new Dictionary<string, object>();
@@ -40,7 +40,7 @@ public class AnalyticsManager : MonoBehaviour {
     private void OnChangeState(Game.GameState newGameState) {
         if(newGameState == Game.GameState.WIN)
         {
-            if (Settings.GetNPA() == 1)
+            if (Settings.GetNPA() == Settings.NPA_ALLOW)
             {
                 string eventName = "Level finished";
                 Dictionary<string, object> data = new Dictionary<string, object>();

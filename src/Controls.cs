@@ -102,13 +102,13 @@ public class Controls : MonoBehaviour
         {
             // Squared world distance moved since the last recorded position, so the thresholds
             // below are on squared units.
-            float dragGetSpeed = Vector3.SqrMagnitude(lastWorldPosition - currentWorldPosition);
+            float dragSpeed = Vector3.SqrMagnitude(lastWorldPosition - currentWorldPosition);
 
             // Speed drops at once when the finger slows but rises gradually, easing by deltaTime*5
             // per frame. At 60 fps that is about 8% of the gap each frame.
-            easedDragSpeed = dragGetSpeed < easedDragSpeed
-                ? dragGetSpeed
-                : (1 - Time.deltaTime * 5) * easedDragSpeed + Time.deltaTime * 5 * dragGetSpeed;
+            easedDragSpeed = dragSpeed < easedDragSpeed
+                ? dragSpeed
+                : (1 - Time.deltaTime * 5) * easedDragSpeed + Time.deltaTime * 5 * dragSpeed;
 
             // The threshold scales with deltaTime, so at 60 fps eased speed must exceed about
             // 0.0033 to count as a fast drag.
@@ -145,7 +145,7 @@ public class Controls : MonoBehaviour
                         {
                             // Tiny movements keep the previous aim and preview, so a resting
                             // finger does not redraw or click.
-                            if (dragGetSpeed > 0.000001f)
+                            if (dragSpeed > 0.000001f)
                             {
                                 lastWorldPosition = currentWorldPosition;
                                 shootDirection = currentWorldPosition - playerTransform.position;
@@ -157,7 +157,7 @@ public class Controls : MonoBehaviour
                                 // drag, as Player.OnRelease also negates.
                                 shotPreview.DrawPreview(playerTr.position, -shootDirection, Vector2.Distance(dragStartWorldPosition, currentWorldPosition), playerTransform.position);
 
-                                if (dragGetSpeed > 0.00001f)
+                                if (dragSpeed > 0.00001f)
                                     SoundManager.instance.PlayClick();
                             }
                         }   

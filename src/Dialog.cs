@@ -230,7 +230,7 @@ public class Dialog : MonoBehaviour {
                 InAppPurchases.instance.BuyNonConsumable();
                 return;
             case TYPE.NPA:
-                Settings.SetNPA(1);
+                Settings.SetNPA(Settings.NPA_ALLOW);
                 AnalyticsManager.instance.SetNPA(true);
                 break;
             case TYPE.UNDO:
@@ -257,7 +257,7 @@ public class Dialog : MonoBehaviour {
 
                 return;
             case TYPE.NPA:
-                Settings.SetNPA(2);
+                Settings.SetNPA(Settings.NPA_DECLINE);
                 AnalyticsManager.instance.SetNPA(false);
                 break;
             case TYPE.RATE:
@@ -360,7 +360,7 @@ public class Dialog : MonoBehaviour {
             originalText = originalText.Replace("$$$", priceString);
         }
         if (originalText.Contains("!!!")) {
-            originalText = originalText.Replace("!!!", "" + 20);
+            originalText = originalText.Replace("!!!", "" + Settings.FREE_LEVELS);
         }
         if (originalText.Contains("NUM")) {
             originalText = originalText.Replace("NUM", "" + Settings.GetCompletedLevelCount());

@@ -51,9 +51,8 @@ public class DragCircle : MonoBehaviour
         while (a < 1)
         {
             a = Mathf.Clamp01(a + Time.deltaTime * 4);
-            float tt = a;
-            transform.localScale = startScale + Vector3.one * tt * dir; 
-            material.SetFloat("_Fade", defaultFade * (1 -tt));
+            transform.localScale = startScale + Vector3.one * a * dir; 
+            material.SetFloat("_Fade", defaultFade * (1 -a));
             yield return 0;
         }
 

@@ -44,9 +44,9 @@ public class Eraser : MonoBehaviour
     {
         if (completed)
         {
-            // Indexed [gridX, gridY], so WorldToGridPosition must return x below 38 and y below
-            // 68, or the access throws.
-            eraserGrid = new bool[38, 68];
+            // Indexed [gridX, gridY], so WorldToGridPosition must return x below ERASER_X_RES and y
+            // below ERASER_Y_RES, or the access throws.
+            eraserGrid = new bool[Level.ERASER_X_RES, Level.ERASER_Y_RES];
         }
     }
 

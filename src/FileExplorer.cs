@@ -98,8 +98,8 @@ public class FileExplorer : MonoBehaviour {
             }
 
             bool current = false;
-            foreach(File file2 in currentLoaded) {
-                if(file2 == currentDirectory.children[i]) {
+            foreach(File loadedFile in currentLoaded) {
+                if(loadedFile == currentDirectory.children[i]) {
                     current = true;
                     // Remembers the line of the loaded level or folder to centre the view on it.
                     scrollToTransform = fileLines[i].GetComponent<RectTransform>();

@@ -127,7 +127,7 @@ public class FileExplorerLine : MonoBehaviour
 
 
         // The current item gets the select colour; every other row is reset to white.
-        background.color = isCurrentlyLoaded ? MainColor.instance.selectColor : new Color(1f, 1f, 1f, 1f);
+        background.color = isCurrentlyLoaded ? MainColor.instance.selectColor : Color.white;
     }
 
     /// <summary>

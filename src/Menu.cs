@@ -131,7 +131,7 @@ public class Menu : MonoBehaviour
         }
 
         //show NPA dialog
-        if (targetScreen == 1 && Settings.GetNPA() == 0)
+        if (targetScreen == 1 && Settings.GetNPA() == Settings.NPA_NOT_SET)
         {
             Dialog.instance.ShowDialog(Dialog.TYPE.NPA);
         }

@@ -35,8 +35,8 @@ public class ShotPreview : MonoBehaviour
             return;
 
         uiTransform.localPosition = new Vector3(-Mathf.Abs(Mathf.Sin(Time.time * 6)) * 0.05f - 0.16f, 0, 0);
-        float sqrtDrag = Mathf.Clamp01((Time.time - controls.lastFastDragTime) / Controls.FAST_DRAG_DURATION);
-        material.SetFloat("_Fade", sqrtDrag);
+        float fade = Mathf.Clamp01((Time.time - controls.lastFastDragTime) / Controls.FAST_DRAG_DURATION);
+        material.SetFloat("_Fade", fade);
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ public class UIToggle : MonoBehaviour
 
 			case ToggleType.SHARE_DATA:
 				// Only 1 shows as on; 0 and 2 both show as off.
-				isOn = Settings.GetNPA() == 1;
+				isOn = Settings.GetNPA() == Settings.NPA_ALLOW;
 				break;
 		}
 
@@ -76,7 +76,7 @@ public class UIToggle : MonoBehaviour
                 case ToggleType.SHARE_DATA:
                     // Off stores 2, never 0, so after one toggle Menu no longer shows the NPA
                     // dialog.
-                    Settings.SetNPA(isOn ? 1 : 2);
+                    Settings.SetNPA(isOn ? Settings.NPA_ALLOW : Settings.NPA_DECLINE);
                     break;
             }
 
